@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ChallengeConnector : MonoBehaviour
+{
+	public string challengeId;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DeactivateAnimationOwner : StateMachineBehaviour {
+
+	// OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
+	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+		animator.gameObject.SetActive (false);
+	}
+}

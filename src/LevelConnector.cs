@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LevelConnector : MonoBehaviour {
+
+	public string levelKey;
+
+}

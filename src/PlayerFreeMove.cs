@@ -1,0 +1,49 @@
+using UnityEngine;
+
+public class PlayerFreeMove : MonoBehaviour
+{
+	public float startPosition = 0;
+	private float currentPosition = 0;
+
+	public float lowerEdge = -1.0f;
+	public float upperEdge = 1.0f;
+
+	public float move = 0.1f;
+	public float moveTouch = 0.1f;
+
+	// Use this for initialization
+	void Start()
+	{
+		Vector3 pos = transform.position;
+
+		currentPosition = startPosition;
+		pos.z = currentPosition;
+
+		transform.position = pos;
+	}
+	
+	// Update is called once per frame
+	void Update()
+	{
+		if ( Input.touchCount > 0 )
+		{
+			Touch touch = Input.touches[ 0 ];	
+			if( touch.phase == TouchPhase.Stationary || touch.phase == TouchPhase.Moved )
+			{
+				bool up = touch.position.y >= Screen.currentResolution.height / 2;
+				if( up && currentPosition < upperEdge )
+				{
+					currentPosition += moveTouch * Time.deltaTime;
+				}
+				else if( !up && currentPosition > lowerEdge )
+				{
+					currentPosition -= moveTouch * Time.deltaTime;
+				}
+			}
+		}
+
+		Vector3 pos = transform.position;
+		pos.z = currentPosition;
+		transform.position = pos;
+	}
+}
