@@ -127,8 +127,8 @@ public class PlayerCollider : MonoBehaviour {
 			bool validHit = true;
 			TrackObjectProperties properties = collisionObject.GetComponent<TrackObjectProperties>();
 			if( properties != null ) {
-				TrackObjectState state = properties.GetState();
-				if( state != TrackObjectState.NORMAL ) {
+				TrackObjectProperties.ObjectState state = properties.GetState();
+				if( state != TrackObjectProperties.ObjectState.NORMAL ) {
 					validHit = false;
 				}
 			}
