@@ -839,7 +839,10 @@ public class TrackControlSystem : MonoBehaviour
             }
         }
 
-        return (GameObject)Instantiate(prefab, position, rotation);
+        GameObject newPiece = (GameObject)Instantiate(prefab, position, rotation);
+        newPiece.name = prefab.name;
+
+        return newPiece;
     }
 
     #region Getter methods

@@ -189,10 +189,10 @@ public static class Assets
         return new TextAsset(System.IO.File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name + ".txt")));
     }
 
-    public static TrafficSetupFromFile TrafficFromFiles(int repeats, params string[] files)
+    public static TrafficSetupFromFile TrafficFromFiles(IEnumerable<string> files)
     {
         TrafficSetupFromFile setup = ScriptableObject.CreateInstance<TrafficSetupFromFile>();
-        setup.setupFiles = Enumerable.Repeat(files.Select(File), repeats).SelectMany(f => f).ToList();
+        setup.setupFiles = files.Select(File).ToList();
         return setup;
     }
 
@@ -262,10 +262,10 @@ public static class Assets
     {
         return new List<LevelData>
         {
-            Level("Burbs_Level", "Burbs", false, 2, Environment("Burbs"), TrafficFromFiles(14, "burbs_1", "burbs_2"), 1200),
+            Level("Burbs_Level", "Burbs", false, 2, Environment("Burbs"), TrafficFromFiles(new[] { "burbs_1" }.Concat(Enumerable.Repeat("burbs_2", 29))), 1200),
             Level("Farm_Level", "Farm Road", true, 2, Environment("Random"), HandMadeTraffic(), 800),
-            Level("Desert_Level", "Rocky Desert", true, 3, Environment("Desert"), TrafficFromFiles(24, "desert_1"), 1000),
-            Level("SnowyRoad_Level", "Snow Road", true, 3, Environment("Snow"), TrafficFromFiles(24, "snow_1"), 1000)
+            Level("Desert_Level", "Rocky Desert", true, 3, Environment("Desert"), TrafficFromFiles(Enumerable.Repeat("desert_1", 25)), 1000),
+            Level("SnowyRoad_Level", "Snow Road", true, 3, Environment("Snow"), TrafficFromFiles(Enumerable.Repeat("snow_1", 25)), 1000)
         };
     }
 }

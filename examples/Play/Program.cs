@@ -152,11 +152,11 @@ public static class Program
     public static void Show(TextWriter output)
     {
         output.WriteLine("== " + Engine.ActiveScene + " ==");
-        foreach (GameObject canvas in Engine.Objects.Where(g => g.transform.parent == null && g.transform is RectTransform && g.activeSelf).ToList())
+        foreach (GameObject root in Engine.Objects.Where(g => g.transform.parent == null && g.activeSelf).ToList())
         {
-            foreach (Transform child in Enumerable.Range(0, canvas.transform.childCount).Select(canvas.transform.GetChild))
+            for (int i = 0; i < root.transform.childCount; i++)
             {
-                ShowUi(child, string.Empty, output);
+                ShowUi(root.transform.GetChild(i), root.transform is RectTransform ? string.Empty : root.name + "/", output);
             }
         }
 
@@ -164,9 +164,11 @@ public static class Program
         if (player != null)
         {
             Vector3 position = player.transform.position;
-            output.WriteLine(string.Format(CultureInfo.InvariantCulture, "player: lane {0:F2} height {1:F2} speed {2:F1} shield {3} boost {4} watermelon {5} dead {6}",
+            AudioSource music = player.GetComponent<SoundSet>().backroundMusicAudioSource;
+            output.WriteLine(string.Format(CultureInfo.InvariantCulture, "player: lane {0:F2} height {1:F2} speed {2:F1} shield {3} boost {4} watermelon {5} dead {6} music {7} camera {8}",
                 position.x, position.y, player.GetCurrentSpeed(), player.IsShieldActive() ? player.GetRemainingShieldTime().ToString("F1", CultureInfo.InvariantCulture) + "s" : "off",
-                player.IsBoostActive() ? "on" : "off", player.IsPlayerWatermelon() ? "yes" : "no", player.IsPlayerDead() ? "yes" : "no"));
+                player.IsBoostActive() ? "on" : "off", player.IsPlayerWatermelon() ? "yes" : "no", player.IsPlayerDead() ? "yes" : "no",
+                !music.isPlaying ? "off" : music.mute ? "muted" : "on", Find<Camera>().transform.root.position.magnitude > 0f ? "shaking" : "still"));
             PlayerData.PlayerStatistics s = player.GetPlayerStatistics();
             output.WriteLine("run: jumps {0} batteries {1} shields {2} shields used {3} boosts {4} knocks {5} knocked vehicles {6} destroyed {7} snowmen {8} ramp jumps {9} big ramp jumps {10}",
                 s.numberOfJumps, s.numberOfBatteriesPicked, s.numberOfShieldsPickedUp, s.numberOfShieldsUsed, s.numberOfBoostsPickedUp, s.numberOfKnocks,
@@ -197,7 +199,7 @@ public static class Program
         }
     }
 
-    // Active widgets and icons under a canvas: texts, toggles, buttons, and leaves with no widget.
+    // Active widgets: texts, toggles, buttons, and UI leaves with none, such as icons.
     static void ShowUi(Transform t, string path, TextWriter output)
     {
         if (!t.gameObject.activeSelf)
@@ -220,7 +222,7 @@ public static class Program
         {
             output.WriteLine("  " + path + " (button" + (button.interactable ? "" : ", not interactable") + ")");
         }
-        else if (t.childCount == 0)
+        else if (t.childCount == 0 && t is RectTransform)
         {
             output.WriteLine("  " + path);
         }

@@ -238,7 +238,7 @@ public static class Scenes
         control.destructionDistance = 80f;
         control.environmentSetup = Assets.Environment("Random");
         control.trafficSetup = Assets.HandMadeTraffic();
-        control.trafficSetupFromCSV = Assets.TrafficFromFiles(1, "burbs_1", "burbs_2", "desert_1", "snow_1");
+        control.trafficSetupFromCSV = Assets.TrafficFromFiles(new[] { "burbs_1", "burbs_2", "desert_1", "snow_1" });
         // Opened directly, with no GameManager to hand on a level, the track plays its own setups endlessly.
         control.randomizeLevel = GameManager.instance == null;
 
