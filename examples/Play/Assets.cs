@@ -264,7 +264,7 @@ public static class Assets
         {
             Level("Burbs_Level", "Burbs", false, 2, Environment("Burbs"), TrafficFromFiles(new[] { "burbs_1" }.Concat(Enumerable.Repeat("burbs_2", 29))), 1200),
             Level("Farm_Level", "Farm Road", true, 2, Environment("Random"), HandMadeTraffic(), 800),
-            Level("Desert_Level", "Rocky Desert", true, 3, Environment("Desert"), TrafficFromFiles(Enumerable.Repeat("desert_1", 25)), 1000),
+            Level("Desert_Level", "Rocky Desert", true, 3, Environment("Desert"), TrafficFromFiles(Enumerable.Repeat("desert_1", 13)), 1000),
             Level("SnowyRoad_Level", "Snow Road", true, 3, Environment("Snow"), TrafficFromFiles(Enumerable.Repeat("snow_1", 25)), 1000)
         };
     }

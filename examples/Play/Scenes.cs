@@ -202,6 +202,7 @@ public static class Scenes
         behaviour.deceleration = 8f;
         behaviour.slowDrivingSpeed = 10f;
         behaviour.boostSpeed = 30f;
+        behaviour.heightChangeSpeed = 4f;
         behaviour.batteryGuiPanel = batteries.gameObject;
         behaviour.statisticsGuiPanel = statistics.gameObject;
         behaviour.flahingLightsScreen = flashingLights;

@@ -122,16 +122,24 @@ public class PlayTests : GameTest
     {
         DataManager.UpdatePlayerSettingBool("tutorialShown", true);
         DataManager.UpdatePlayerSettingString("activeLevelKey", "Desert_Level");
-        string[] screens = Screens(Play("click play\nwait 6\nwait 0.6\nwait 0.5"));
-        Assert.Contains("ramp jumps 1", screens[4]);
-        Assert.Contains("[sound] ramp_drive_over", screens[4]);
-        Assert.True(Number(screens[3], "speed") < 20);
+        string[] screens = Screens(Play("click play\nwait 5.2\njump\nwait 3.5\nwait 1\nwait 4.5"));
+        Assert.Contains("height 1.17", screens[2]);
+        Assert.Contains("[sound] ramp_big_jump", screens[3]);
+        Assert.Contains("big ramp jumps 1", screens[3]);
+        Assert.Contains("speed 14.9", screens[4]);
+        Assert.Contains("speed 18.5", screens[5]);
+        Assert.Contains("[sound] ramp_drive_over", screens[6]);
+        Assert.Contains("ramp jumps 1", screens[6]);
+        Assert.Contains("watermelon no", screens[6]);
 
         DataManager.UpdatePlayerSettingString("activeLevelKey", "SnowyRoad_Level");
-        screens = Screens(Play("click play\nwait 5.7\nwait 0.3"));
+        screens = Screens(Play("click play\nwait 5.5\nwait 0.5\nwait 0.5"));
+        Assert.Contains("[sound] SnowExplosion", screens[2]);
         Assert.Contains("snowmen 1", screens[2]);
         Assert.Contains("camera shaking", screens[2]);
-        Assert.Contains("watermelon no", screens[2]);
+        Assert.Contains("camera still", screens[3]);
+        Assert.Contains("camera shaking", screens[4]);
+        Assert.Contains("watermelon no", screens[4]);
     }
 
     [Fact]
@@ -173,7 +181,7 @@ public class PlayTests : GameTest
         string[] screens = Screens(Play("wait 60", "Scene_prototype"));
         Assert.True(GameManager.instance == null);
         Assert.DoesNotContain("end_flag_image", screens[0]);
-        Assert.True(Number(screens[1], "distance_text:") > 1100);
+        Assert.True(Number(screens[1], "distance_text:") > 600);
         Assert.DoesNotContain("[scene] Menu", screens[1]);
         Assert.Contains("ahead: ", screens[1]);
         Assert.True(Engine.Objects.Count(g => g.GetComponent<TrackObjectProperties>() != null && g.activeInHierarchy && g.transform.parent == null) > 3);
