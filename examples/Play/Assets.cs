@@ -139,7 +139,6 @@ public static class Assets
         }
 
         GameObject laneCar = Scenes.Make("LaneCar", holder.transform);
-        laneCar.AddComponent<BoxCollider>();
         laneCar.AddComponent<Car>();
         prefabs["LaneCar"] = laneCar;
     }

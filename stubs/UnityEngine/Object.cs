@@ -184,11 +184,6 @@ namespace UnityEngine
         {
             return id;
         }
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     public class GameObject : Object
@@ -198,10 +193,6 @@ namespace UnityEngine
         bool active = true;
 
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] components)
         {
@@ -332,12 +323,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return owner.transform; }
-        }
-
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
         }
 
         public bool CompareTag(string tag)
