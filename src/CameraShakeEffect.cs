@@ -9,6 +9,7 @@ public class CameraShakeEffect : MonoBehaviour {
 	bool shakeActive = false;
 	bool decreaseStrength = false;
 	float decreaseFactor = 0.5f;
+	Vector3 restPosition;
 	
 	// Update is called once per frame
 	void Update () {
@@ -19,7 +20,7 @@ public class CameraShakeEffect : MonoBehaviour {
 			if( remainingShakeDuration > 0f ) {
 			    float deltaTime = Time.deltaTime;
 
-				transform.position = UnityEngine.Random.insideUnitSphere * currentShakeAmount;
+				transform.position = restPosition + UnityEngine.Random.insideUnitSphere * currentShakeAmount;
 				remainingShakeDuration -= deltaTime * factor;
 				if( decreaseStrength == true ) {
 					currentShakeAmount -= deltaTime * factor;
@@ -30,7 +31,7 @@ public class CameraShakeEffect : MonoBehaviour {
 			}
 			else
 			{
-				transform.position = new Vector3(0f, 0f, 0f);
+				transform.position = restPosition;
 				remainingShakeDuration = -1.0f;
 				shakeActive = false;
 				decreaseStrength = false;
@@ -39,6 +40,9 @@ public class CameraShakeEffect : MonoBehaviour {
 	}
 
 	public void StartShake( float duration, float shakeAmount, bool decreaseShakeStrength ) {
+		if( shakeActive == false ) {
+			restPosition = transform.position;
+		}
 		remainingShakeDuration = duration;
 		currentShakeAmount = shakeAmount;
 		decreaseStrength = decreaseShakeStrength;

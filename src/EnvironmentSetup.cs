@@ -77,7 +77,7 @@ public class EnvironmentSetup : ScriptableObject {
 		repetitionCounter++;
 		areaPassed = repetitionCounter;
 		areaRemaining = requiredNumberOfRepetitions - repetitionCounter;
-		if (repetitionCounter == requiredNumberOfRepetitions) {
+		if (repetitionCounter >= requiredNumberOfRepetitions) {
 			SelectNextArea();
             CalculateNumberOfRepetitions();
 			repetitionCounter = 0;

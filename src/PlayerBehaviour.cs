@@ -261,12 +261,25 @@ public class PlayerBehaviour : MonoBehaviour
 
     public void LimitSpeed()
     {
-        drivingState = DrivingState.DECELERATING;
+        SetDrivingState(DrivingState.DECELERATING);
     }
 
     public void FreeSpeed()
     {
-        drivingState = DrivingState.ACCELERATING;
+        SetDrivingState(DrivingState.ACCELERATING);
+    }
+
+    // A boost keeps its state until it ends and then goes on in the state set meanwhile.
+    private void SetDrivingState(DrivingState state)
+    {
+        if (isBoostActive)
+        {
+            preBoostState = state;
+        }
+        else
+        {
+            drivingState = state;
+        }
     }
 
     private void StartController()
@@ -678,7 +691,7 @@ public class PlayerBehaviour : MonoBehaviour
 
     public void RemoveShield()
     {
-        drivingState = DrivingState.ACCELERATING;
+        SetDrivingState(DrivingState.ACCELERATING);
         currentSpeed = slowDrivingSpeed;
         isShieldActive = false;
 

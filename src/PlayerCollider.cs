@@ -200,7 +200,7 @@ public class PlayerCollider : MonoBehaviour {
 					playerBehaviour.LimitSpeed();
 				} else if( trigger.eventType == SpecialEventTrigger.EventType.LEVEL_END ) {
 					playerBehaviour.SetLevelComplete();
-					invincible = true;
+					SetInvincible( float.PositiveInfinity );
 				}
 			}
 		}
@@ -252,6 +252,7 @@ public class PlayerCollider : MonoBehaviour {
 	}
 
 	public void SetInvincible( float time ) {
+		counter = 0.0f;
 		invincibleTimer = time;
 		invincible = true;
 	}

@@ -38,7 +38,8 @@ public class PlayerControlSchemeChanger : MonoBehaviour
 			Touch touch1 = Input.touches[ 0 ];
 			Touch touch2 = Input.touches[ 1 ];
 
-			if( ( touch1.position.x < 300 && ( Screen.currentResolution.height - touch1.position.y < 300 && ( Screen.currentResolution.width - touch2.position.x < 300 && touch2.position.y < 300 ) ) ) || ( touch2.position.x < 300 && ( Screen.currentResolution.height - touch2.position.y < 300 && ( Screen.currentResolution.width - touch1.position.x < 300 && touch1.position.y < 300 ) ) ) )
+			// switch once per two-finger touch, as a finger comes down
+			if( ( touch1.phase == TouchPhase.Began || touch2.phase == TouchPhase.Began ) && ( ( touch1.position.x < 300 && ( Screen.currentResolution.height - touch1.position.y < 300 && ( Screen.currentResolution.width - touch2.position.x < 300 && touch2.position.y < 300 ) ) ) || ( touch2.position.x < 300 && ( Screen.currentResolution.height - touch2.position.y < 300 && ( Screen.currentResolution.width - touch1.position.x < 300 && touch1.position.y < 300 ) ) ) ) )
 			{
 				++state;
 				if( state == 3 )

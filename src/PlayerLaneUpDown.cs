@@ -45,6 +45,8 @@ public class PlayerLaneUpDown : MonoBehaviour
 		// touch detection
         int horizMove = 0;
         int vertMove = 0;
+        // the double tap window runs out in real time, tapped or not
+        tapTimeWindow -= Time.deltaTime;
         
         if( jumpState == JumpState.OFF )
         {
@@ -62,11 +64,7 @@ public class PlayerLaneUpDown : MonoBehaviour
                 {   // a tap or a swipe with the demands for being a tap is both swipe and tap (this is why first checking for taps is important)
                     // not much of a movement in finger position -> let's treat this as a tap
 
-					if( tapTimeWindow > 0 )
-					{
-						tapTimeWindow -= Time.deltaTime;
-					}
-					else
+					if( tapTimeWindow <= 0 )
 					{
 						tapCount = 0;
 					}

@@ -41,7 +41,7 @@ public class PrefabLinkDefinitions : MonoBehaviour {
 			if( prefabKeyLink != null && prefabKeyLink.prefab != null && prefabKeyLink.key.Length > 0 ) {
 				TrackObjectProperties topComponent = prefabKeyLink.prefab.GetComponent<TrackObjectProperties>();
 
-				prefabDictionary.Add(prefabKeyLink.key, new PrefabInfo(){prefab = prefabKeyLink.prefab, topComponent = topComponent, prefabIndex = findex} );
+				prefabDictionary[prefabKeyLink.key] = new PrefabInfo(){prefab = prefabKeyLink.prefab, topComponent = topComponent, prefabIndex = findex};
 				prefabTable[findex] = prefabKeyLink.prefab;
 				findex ++; 
 			}

@@ -26,6 +26,11 @@ public class Track : MonoBehaviour
 	{
 		// spawn a new car after the specified duration
 		counter += Time.deltaTime;
+		if( cars.Count >= maxObjects && counter > timeBetweenSpawns )
+		{
+			// a full track waits one interval at most, so freed places fill one interval apart
+			counter = timeBetweenSpawns;
+		}
 		if( counter > timeBetweenSpawns && cars.Count < maxObjects && sourceObjects.Count > 0 )
 		{
 			Vector3 pos = transform.position;

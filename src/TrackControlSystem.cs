@@ -575,22 +575,25 @@ public class TrackControlSystem : MonoBehaviour
             infoset.Add(properties);
         }
 
-        if (properties.isAmbulance)
+        if (properties != null && properties.isAmbulance)
         {
             trackStatistics.numActiveAmbulanceCars++;
         }
 
-        if (properties.isVan)
+        if (properties != null && properties.isVan)
         {
             trackStatistics.numActiveVans++;
         }
 
-        if (properties.isLong)
+        if (properties != null && properties.isLong)
         {
             trackStatistics.numActiveLongVehicles++;
         }
 
-        UpdateValueInStatisticsDictionary(trackStatistics.numCreatedObjectsByName, properties.GetName());
+        if (properties != null)
+        {
+            UpdateValueInStatisticsDictionary(trackStatistics.numCreatedObjectsByName, properties.GetName());
+        }
         UpdateValueInStatisticsDictionary(trackStatistics.numCreatedObjectsByTag, trackObject.tag);
     }
 
@@ -603,17 +606,17 @@ public class TrackControlSystem : MonoBehaviour
             bool remove = infoset.Remove(properties);
         }
 
-        if (properties.isAmbulance)
+        if (properties != null && properties.isAmbulance)
         {
             trackStatistics.numActiveAmbulanceCars--;
         }
 
-        if (properties.isVan)
+        if (properties != null && properties.isVan)
         {
             trackStatistics.numActiveVans--;
         }
 
-        if (properties.isLong)
+        if (properties != null && properties.isLong)
         {
             trackStatistics.numActiveLongVehicles--;
         }
@@ -623,17 +626,17 @@ public class TrackControlSystem : MonoBehaviour
     {
         TrackObjectProperties properties = trackObject.GetComponent<TrackObjectProperties>();
 
-        if (properties.isAmbulance && trackStatistics.numActiveAmbulanceCars >= 1)
+        if (properties != null && properties.isAmbulance && trackStatistics.numActiveAmbulanceCars >= 1)
         {
             return false;
         }
 
-        if (properties.isVan && trackStatistics.numActiveVans >= 2)
+        if (properties != null && properties.isVan && trackStatistics.numActiveVans >= 2)
         {
             return false;
         }
 
-        if (properties.isLong && trackStatistics.numActiveLongVehicles >= 1)
+        if (properties != null && properties.isLong && trackStatistics.numActiveLongVehicles >= 1)
         {
             return false;
         }
@@ -645,7 +648,10 @@ public class TrackControlSystem : MonoBehaviour
     {
         TrackObjectProperties properties = objectInfo.Object.GetComponent<TrackObjectProperties>();
 
-        UpdateValueInStatisticsDictionary(trackStatistics.numPassedObjectsByName, properties.GetName());
+        if (properties != null)
+        {
+            UpdateValueInStatisticsDictionary(trackStatistics.numPassedObjectsByName, properties.GetName());
+        }
         UpdateValueInStatisticsDictionary(trackStatistics.numPassedObjectByTag, objectInfo.Object.tag);
     }
 

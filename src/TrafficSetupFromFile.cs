@@ -70,15 +70,15 @@ public class TrafficSetupFromFile : TrafficSetupBase
             
             int cellIndex = 0;
             string l = lines[rowIndex];
-            // Holds up to 10 characters of the cell being read; it is created anew for each line,
-            // so a cell never spans two lines.
-            char[] currentDefinition = new char[10];
+            // Holds the cell being read, which is never longer than its line; it is created anew
+            // for each line, so a cell never spans two lines.
+            char[] currentDefinition = new char[l.Length];
             int defPtr = 0;
             for (int charIndex = 0; charIndex < l.Length; charIndex++) {
                 char c = l[charIndex];
 
-                // ignore noise characters
-                if (c == '.') {
+                // ignore noise characters; a $ cell keeps its dots as decimal points
+                if (c == '.' && (defPtr == 0 || currentDefinition[0] != '$')) {
                     continue;
                 }
 				
@@ -215,7 +215,7 @@ public class TrafficSetupFromFile : TrafficSetupBase
             for (int i = 1; i < extraSettings.Length; i++) {
                 string extraSetting = extraSettings[i];
                 string setting = extraSetting.Substring(0, 1);
-                float value = float.Parse(extraSetting.Substring(1));
+                float value = float.Parse(extraSetting.Substring(1), System.Globalization.CultureInfo.InvariantCulture);
                 
                 if (setting.Equals("s")) // Speed
                 {

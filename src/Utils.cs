@@ -67,8 +67,8 @@ public class Utils
         G = t.TransformPoint(G);
         H = t.TransformPoint(H);
 
-        GL.Begin(GL.LINES);
         lineMaterial.SetPass(0);
+        GL.Begin(GL.LINES);
         GL.Color(color);
 
         DrawGLLine(A, B);

@@ -43,7 +43,7 @@ public class VehicleBehaviour : MonoBehaviour
 
         trackObjectProperties = GetComponent<TrackObjectProperties>();
 
-        if (flashingLights.triggerFlashingLights)
+        if (flashingLights.triggerFlashingLights && trackObjectProperties != null && trackObjectProperties.GetTrackControlSystem() != null)
         {
             trackObjectProperties.GetTrackControlSystem().GetPlayerBehaviour().TriggerFlashingLights(flashingLights.duration);
         }

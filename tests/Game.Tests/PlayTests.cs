@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -18,6 +19,23 @@ public class PlayTests : GameTest
     static int Number(string screen, string label)
     {
         return int.Parse(Regex.Match(screen, Regex.Escape(label) + " (-?\\d+)").Groups[1].Value);
+    }
+
+    // Runs SECONDS more of frames in the scene that Play left, then shows the screen as a wait does.
+    static string Wait(float seconds)
+    {
+        for (int i = 0; i < Math.Round(seconds / Engine.FrameTime); i++)
+        {
+            Engine.Frame();
+        }
+        StringWriter screen = new StringWriter();
+        Program.Show(screen);
+        return screen.ToString();
+    }
+
+    static T Find<T>() where T : Component
+    {
+        return Engine.Objects.Select(g => g.GetComponent<T>()).First(c => c != null);
     }
 
     [Fact]
@@ -93,12 +111,19 @@ public class PlayTests : GameTest
         {
             Assert.Equal(road[i - 1].max.z, road[i].min.z, 1);
         }
+
+        // An object without TrackObjectProperties is moved along and removed like the others.
+        GameObject bare = new GameObject("bare");
+        Find<TrackControlSystem>().RegisterTrackObject(bare, 0f);
+        Wait(5);
+        Assert.Equal("Scene_prototype", Engine.ActiveScene);
+        Assert.True(bare == null);
     }
 
     [Fact]
     public void PickupsShieldsAndBoostsThenCrashes()
     {
-        string[] screens = Screens(Play(FirstLevel + "wait 6\nhold up\nwait 0.6\nrelease up\nwait 1\nwait 1\nwait 4"));
+        string[] screens = Screens(Play(FirstLevel + "wait 6\nhold up\nwait 0.6\nrelease up\nwait 1\nwait 1\nwait 4\nwait 4"));
         Assert.Contains("run: jumps 0 batteries 1 shields 1", screens[4]);
         Assert.Contains("car_body/animated_shield_icon/Shield_pop/shield_timer_canvas/shield_timer_text: 10", screens[4]);
         Assert.Contains("Battery lane -2.25", screens[4]);
@@ -106,15 +131,19 @@ public class PlayTests : GameTest
         Assert.Contains("shields used 1 boosts 0 knocks 1 knocked vehicles 1", screens[6]);
         Assert.Contains("[sound] Explosion", screens[6]);
         Assert.Contains("watermelon yes dead no", screens[6]);
-        Assert.Contains("[sound] WatermelonExplosion", screens[8]);
-        Assert.Contains("watermelon yes dead yes", screens[8]);
-        Assert.Contains("[scene] Menu", screens[10]);
+        Assert.Contains("watermelon yes dead no", screens[8]);
+        Assert.Contains("[sound] WatermelonExplosion", screens[10]);
+        Assert.Contains("watermelon yes dead yes", screens[10]);
+        Assert.Contains("[scene] Menu", screens[11]);
 
         screens = Screens(Play("click play\nwait 6.6\nhold up\nwait 0.6\nrelease up\nwait 1"));
         Assert.Contains("speed 30.0", screens[4]);
         Assert.Contains("boost on watermelon no dead no music muted", screens[4]);
         Assert.True(Number(screens[6], "knocked vehicles") > 0);
         Assert.Contains("shields used 0", screens[6]);
+
+        Find<PlayerBehaviour>().LimitSpeed();
+        Assert.Contains("boost off watermelon no dead no music on", Wait(3.6f));
     }
 
     [Fact]
@@ -140,12 +169,23 @@ public class PlayTests : GameTest
         Assert.Contains("camera still", screens[3]);
         Assert.Contains("camera shaking", screens[4]);
         Assert.Contains("watermelon no", screens[4]);
+
+        // A camera away from the origin shakes around its own place and comes back to it.
+        Play("click play\nwait 2");
+        CameraShakeEffect shake = Find<CameraShakeEffect>();
+        Vector3 place = new Vector3(0f, 5f, -10f);
+        shake.transform.position = place;
+        shake.StartShake(0.75f, 0.25f, false);
+        Wait(0.1f);
+        Assert.InRange((shake.transform.position - place).magnitude, 0.001f, 0.25f);
+        Wait(1);
+        Assert.Equal(place, shake.transform.position);
     }
 
     [Fact]
     public void ACompletedLevelLeadsThroughChallengesAndPrizesToTheReplayMenu()
     {
-        string[] screens = Screens(Play(FirstLevel + "wait 70\nclick continue\nclick continue\nclick continue\nclick continue\nclick replay\nwait 3\nhold up\nwait 8\nclick replay\nwait 3\nhold up\nwait 8"));
+        string[] screens = Screens(Play(FirstLevel + "wait 70\nclick continue\nclick continue\nclick continue\nclick continue\nclick replay\nwait 3\nhold up\nwait 10\nclick replay\nwait 3\nhold up\nwait 10"));
         Assert.Contains("[scene] Level_complete", screens[4]);
         Assert.Contains("description: Travel 500m in a single run on a ** level!", screens[5]);
         Assert.Contains("description: Travel 1km in a single run on a ** level!", screens[6]);
@@ -156,16 +196,26 @@ public class PlayTests : GameTest
         Assert.DoesNotContain("[ad]", string.Concat(screens.Take(15)));
         Assert.Contains("[ad] video", screens[16]);
         Assert.Contains("Ad finished", screens[16]);
+
+        // Once past the end flag, a vehicle that reaches the player does it no harm.
+        Play("click play\nwait 40");
+        PlayerBehaviour player = Find<PlayerBehaviour>();
+        for (int i = 0; i < 3600 && !Engine.Objects.Any(g => g.name.StartsWith("LevelEnd") && g.transform.parent == null && g.transform.position.z < player.transform.position.z); i++)
+        {
+            Engine.Frame();
+        }
+        UnityEngine.Object.Instantiate(Assets.Prefab("Car"), player.transform.position, Quaternion.identity);
+        Assert.Contains("watermelon no dead no", Wait(0.2f));
     }
 
     [Fact]
     public void ProgressIsKeptBetweenStartsAndClearedOnRequest()
     {
-        string first = Play(FirstLevel + "wait 28\nhold up\nwait 8\nclick continue");
+        string first = Play(FirstLevel + "wait 28\nhold up\nwait 10\nclick continue");
         int distance = Number(first, "text_distance:");
         Assert.True(distance > 500);
 
-        string[] screens = Screens(Play("click route\nclick close\nclick play\nwait 3\nhold up\nwait 8"));
+        string[] screens = Screens(Play("click route\nclick close\nclick play\nwait 3\nhold up\nwait 10"));
         Assert.Contains("Chl_single_2star_500m/medal", screens[1]);
         Assert.Contains("total_score: " + (distance + Number(screens[6], "text_distance:")) + "m", screens[6]);
         Assert.Contains("record_score: " + distance + "m", screens[6]);
@@ -190,17 +240,21 @@ public class PlayTests : GameTest
     [Fact]
     public void TheLanePrototypeSpawnsCarsAndTakesGestures()
     {
-        string[] screens = Screens(Play("wait 2.1\nwait 6\ntouch 600,400,Began\ntouch 600,200,Ended,0,-200\nwait 0.1\ntouch 600,300,Began\ntouch 600,300,Ended\nwait 0.1\n"
-            + "touch 600,300,Began\ntouch 600,300,Ended\nwait 0.3\ntouch 100,650,Began 1200,100,Began\ntouch 100,650,Stationary 1200,100,Stationary\ntouch 100,650,Ended 1200,100,Ended", "Lane_prototype"));
+        string[] screens = Screens(Play("wait 2.1\nwait 6\ntouch 600,400,Began\ntouch 600,200,Ended,0,-200\nwait 0.1\ntouch 600,300,Began\ntouch 600,300,Ended\nwait 1\n"
+            + "touch 600,300,Began\ntouch 600,300,Ended\nwait 0.1\ntouch 600,300,Began\ntouch 600,300,Ended\nwait 0.3\n"
+            + "touch 100,650,Began 1200,100,Began\ntouch 100,650,Stationary 1200,100,Stationary\ntouch 100,650,Ended 1200,100,Ended\n"
+            + "touch 100,650,Began 1200,100,Began\ntouch 100,650,Ended 1200,100,Ended\ntouch 100,650,Began 1200,100,Began", "Lane_prototype"));
         Assert.Contains("lane_0: cars at x \n", screens[0].Replace("\r", ""));
         Assert.Contains("lane_2: cars at x -9.6", screens[1]);
         Assert.Contains("lane_0: cars at x 6.4, -1.6, -9.6\n", screens[2].Replace("\r", ""));
         Assert.Contains("player: z -1.50", screens[3]);
         Assert.Contains("player: z 0.00 height 0.00 scheme lane", screens[4]);
-        Assert.DoesNotContain("height 0.00", screens[11]);
-        Assert.Contains("scheme free move", screens[12]);
-        Assert.Contains("scheme jetpack", screens[13]);
-        Assert.Contains("scheme lane", screens[14]);
+        Assert.Contains("height 0.00", screens[11]);
+        Assert.DoesNotContain("height 0.00", screens[14]);
+        Assert.Contains("scheme free move", screens[15]);
+        Assert.Contains("scheme free move", screens[17]);
+        Assert.Contains("scheme jetpack", screens[18]);
+        Assert.Contains("scheme lane", screens[20]);
     }
 
     [Fact]

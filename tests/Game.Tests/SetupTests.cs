@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -38,17 +39,28 @@ public class SetupTests : GameTest
         setup.setupFiles = new List<TextAsset>
         {
             new TextAsset("BAT,.,CAR,\r\nCAR,AMB,BAT,\n.,$CAR_s3_o1,\n.,CAR,\nGHOST,\nCAR,.,.,.,\nCAR,\nCAR,"),
-            new TextAsset("\n\n\nCAR,")
+            new TextAsset("\n\n\nCAR,$CAR_s0.5_o-0.25,")
         };
         bool optimized;
-        List<TrafficSetupBase.SpawnPoint> points = setup.GetSpawnPointDefinitions(Links(), out optimized);
+        List<TrafficSetupBase.SpawnPoint> points;
+        // Fractions are read with a decimal point whatever the device's language.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            points = setup.GetSpawnPointDefinitions(Links(), out optimized);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.True(optimized);
         var cells = points.Select(p => p.fullSettings).Select(s => new { s.startDistance, s.lanePosition, s.objectSpeed, s.rotateObjects, s.speedIsRelative, s.positionOffset }).ToList();
 
-        Assert.Equal(new[] { 51f, 53f, 51f, 52f, 53f, 52f, 52f, 51f, 51f, 55f }, cells.Select(c => c.startDistance));
-        Assert.Equal(new[] { -3.3f, -3.3f, -2.25f, -2.25f, -2.25f, -0.125f, 0f, 2.25f, 3.3f, 0f }, cells.Select(c => c.lanePosition));
-        Assert.Equal(new[] { 0f, 0f, 4f, 5f, 0f, 3f, 4f, -2f, 0f, 4f }, cells.Select(c => c.objectSpeed));
-        Assert.Equal(new[] { false, false, false, false, false, false, false, true, false, false }, cells.Select(c => c.rotateObjects));
+        Assert.Equal(new[] { 51f, 53f, 51f, 52f, 53f, 52f, 52f, 51f, 51f, 55f, 56f }, cells.Select(c => c.startDistance));
+        Assert.Equal(new[] { -3.3f, -3.3f, -2.25f, -2.25f, -2.25f, -0.125f, 0f, 2.25f, 3.3f, 0f, -0.25f }, cells.Select(c => c.lanePosition));
+        Assert.Equal(new[] { 0f, 0f, 4f, 5f, 0f, 3f, 4f, -2f, 0f, 4f, 0.5f }, cells.Select(c => c.objectSpeed));
+        Assert.Equal(new[] { false, false, false, false, false, false, false, true, false, false, false }, cells.Select(c => c.rotateObjects));
         Assert.True(cells[3].speedIsRelative);
         Assert.Equal(-50f, cells[3].positionOffset);
     }
@@ -114,6 +126,10 @@ public class SetupTests : GameTest
         EnvironmentSetup setup = ScriptableObject.CreateInstance<EnvironmentSetup>();
         setup.environmentAreas = new List<EnvironmentSetup.EnvironmentArea> { Area("Forest", false, 2, 2), Area("Forest_City", true, 3, 3), Area("City", false, 1, 1) };
         Assert.Equal(new[] { "Forest:1/1", "Forest:2/0", "Forest_City:1/0", "City:1/0", "Forest:1/1" }, Pieces(setup, 5));
+
+        // An area that may repeat zero times gives one piece and moves on.
+        setup.environmentAreas = new List<EnvironmentSetup.EnvironmentArea> { Area("Forest", false, 0, 0), Area("City", false, 1, 1) };
+        Assert.Equal(new[] { "Forest:1/-1", "City:1/0", "Forest:1/-1" }, Pieces(setup, 3));
     }
 
     [Fact]
