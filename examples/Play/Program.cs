@@ -57,7 +57,7 @@ public static class Program
         output.WriteLine(Engine.QuitRequested ? "[quit]" : "[end]");
     }
 
-    static void Frames(int count)
+    public static void Frames(int count)
     {
         for (int i = 0; i < count && !Engine.QuitRequested; i++)
         {
@@ -144,7 +144,7 @@ public static class Program
         };
     }
 
-    static T Find<T>() where T : Component
+    public static T Find<T>() where T : Component
     {
         return Engine.Objects.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null && c.gameObject.activeInHierarchy);
     }

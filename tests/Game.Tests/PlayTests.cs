@@ -24,18 +24,10 @@ public class PlayTests : GameTest
     // Runs SECONDS more of frames in the scene that Play left, then shows the screen as a wait does.
     static string Wait(float seconds)
     {
-        for (int i = 0; i < Math.Round(seconds / Engine.FrameTime); i++)
-        {
-            Engine.Frame();
-        }
+        Program.Frames((int)Math.Round(seconds / Engine.FrameTime));
         StringWriter screen = new StringWriter();
         Program.Show(screen);
         return screen.ToString();
-    }
-
-    static T Find<T>() where T : Component
-    {
-        return Engine.Objects.Select(g => g.GetComponent<T>()).First(c => c != null);
     }
 
     [Fact]
@@ -114,7 +106,7 @@ public class PlayTests : GameTest
 
         // An object without TrackObjectProperties is moved along and removed like the others.
         GameObject bare = new GameObject("bare");
-        Find<TrackControlSystem>().RegisterTrackObject(bare, 0f);
+        Program.Find<TrackControlSystem>().RegisterTrackObject(bare, 0f);
         Wait(5);
         Assert.Equal("Scene_prototype", Engine.ActiveScene);
         Assert.True(bare == null);
@@ -142,7 +134,7 @@ public class PlayTests : GameTest
         Assert.True(Number(screens[6], "knocked vehicles") > 0);
         Assert.Contains("shields used 0", screens[6]);
 
-        Find<PlayerBehaviour>().LimitSpeed();
+        Program.Find<PlayerBehaviour>().LimitSpeed();
         Assert.Contains("boost off watermelon no dead no music on", Wait(3.6f));
     }
 
@@ -172,7 +164,7 @@ public class PlayTests : GameTest
 
         // A camera away from the origin shakes around its own place and comes back to it.
         Play("click play\nwait 2");
-        CameraShakeEffect shake = Find<CameraShakeEffect>();
+        CameraShakeEffect shake = Program.Find<CameraShakeEffect>();
         Vector3 place = new Vector3(0f, 5f, -10f);
         shake.transform.position = place;
         shake.StartShake(0.75f, 0.25f, false);
@@ -199,7 +191,7 @@ public class PlayTests : GameTest
 
         // Once past the end flag, a vehicle that reaches the player does it no harm.
         Play("click play\nwait 40");
-        PlayerBehaviour player = Find<PlayerBehaviour>();
+        PlayerBehaviour player = Program.Find<PlayerBehaviour>();
         for (int i = 0; i < 3600 && !Engine.Objects.Any(g => g.name.StartsWith("LevelEnd") && g.transform.parent == null && g.transform.position.z < player.transform.position.z); i++)
         {
             Engine.Frame();
