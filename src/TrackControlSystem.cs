@@ -723,12 +723,12 @@ public class TrackControlSystem : MonoBehaviour
             return;
         }
 
-        string definitionKey = string.Empty;
-        int maximumRepetitions, optimizationLevel;
-        bool ignoreOptimizationLevel;
+        string environmentName = string.Empty;
+        int areaPassed, areaRemaining;
+        bool isTransitionNode;
 
         currentEnvironmentSetup.Prepare();
-        nextEnvironmentPiece = currentEnvironmentSetup.GetNextEnvironmentPiece(out definitionKey, out maximumRepetitions, out optimizationLevel, out ignoreOptimizationLevel);
+        nextEnvironmentPiece = currentEnvironmentSetup.GetNextEnvironmentPiece(out environmentName, out areaPassed, out areaRemaining, out isTransitionNode);
 
         for (int i = 0; i < 10; i++)
         {
@@ -786,20 +786,20 @@ public class TrackControlSystem : MonoBehaviour
                 Distance = 0.0f
             });
 
-            string definitionKey = string.Empty;
-            int maximumRepetitions, optimizationLevel;
-            bool ignoreOptimizationLevel;
+            string environmentName = string.Empty;
+            int areaPassed, areaRemaining;
+            bool isTransitionNode;
 
-            nextEnvironmentPiece = currentEnvironmentSetup.GetNextEnvironmentPiece(out definitionKey, out maximumRepetitions, out optimizationLevel, out ignoreOptimizationLevel);
+            nextEnvironmentPiece = currentEnvironmentSetup.GetNextEnvironmentPiece(out environmentName, out areaPassed, out areaRemaining, out isTransitionNode);
 
-            if (maximumRepetitions == 1 && !ignoreOptimizationLevel)
+            if (areaPassed == 1 && !isTransitionNode)
             {
                 if (preventObjectsOnTrack)
                 {
                     preventObjectsOnTrack = false;
                 }
             }
-            else if (optimizationLevel == 2)
+            else if (areaRemaining == 2)
             {
                 preventObjectsOnTrack = true;
             }
