@@ -46,8 +46,7 @@ public class ChallengeManager
 		}
 		else
 		{
-			ChallengeBase result = wonChallenges[ 0 ];
-			return result;
+			return wonChallenges[ 0 ];
 		}
 	}
 
@@ -84,7 +83,7 @@ public class ChallengeManager
 		{
 			if( chl.GetId().Equals( challengeId ) && chl.IsDone() )
 			{
-				return true;;
+				return true;
 			}
 		}
 		return false;

@@ -184,8 +184,7 @@ public class PlayerBehaviour : MonoBehaviour
                     backgroundMusic.Play();
                 }
                 drivingState = DrivingState.ACCELERATING;
-                float dt = currentSpeed - slowDrivingSpeed;
-                deltaTime = dt / startupAcceleration;
+                deltaTime = (currentSpeed - slowDrivingSpeed) / startupAcceleration;
                 currentSpeed = slowDrivingSpeed;
             }
         }

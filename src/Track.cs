@@ -58,8 +58,7 @@ public class Track : MonoBehaviour
 			counter -= timeBetweenSpawns;
 		}
 
-		int cc = cars.Count - 1;
-		for( int i = cc; i >= 0; --i )
+		for( int i = cars.Count - 1; i >= 0; --i )
 		{
 			// despawn a car in case the lokalization criteria has been met -> reached the end of the lane
 			if( cars[ i ].GetComponent< Car >().isDone )

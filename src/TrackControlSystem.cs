@@ -603,7 +603,7 @@ public class TrackControlSystem : MonoBehaviour
 
         if (properties != null)
         {
-            bool remove = infoset.Remove(properties);
+            infoset.Remove(properties);
         }
 
         if (properties != null && properties.isAmbulance)
