@@ -52,8 +52,7 @@ public class TouchDeviceDebugSystem : MonoBehaviour {
 	float CalculateFPS( float[] deltasArray ) {
 		float totalTime = 0.0f;
 
-		foreach( double d in deltasArray ) {
-			float delta = (float)d;
+		foreach( float delta in deltasArray ) {
 			totalTime += delta;
 		}
 
