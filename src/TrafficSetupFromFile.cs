@@ -249,7 +249,7 @@ public class TrafficSetupFromFile : TrafficSetupBase
         int colIndex = columnIndex % letters.Length;
         
         string res = string.Empty;
-        if (colLetterIndex > 26) {
+        if (colLetterIndex > letters.Length) {
             res = res + letters[(colLetterIndex / letters.Length) - 1];
             colLetterIndex = (colLetterIndex - 1) % letters.Length;
             res = res + letters[colLetterIndex];
