@@ -68,11 +68,11 @@ public class DataManager
 			try
 			{
 				// Prepare / fill serializable data class
-				PermanentPlayerData players = new PermanentPlayerData();
-				players.ReadFrom(playerData, challengeData, levelData);
+				PermanentPlayerData permanentData = new PermanentPlayerData();
+				permanentData.ReadFrom(playerData, challengeData, levelData);
 				
 				BinaryFormatter bf = new BinaryFormatter();
-				bf.Serialize(f, players);
+				bf.Serialize(f, permanentData);
 			}
 			catch (SerializationException e)
 			{
@@ -97,14 +97,14 @@ public class DataManager
 		{
 			using (FileStream f = File.Open(filename, FileMode.Open))
 			{
-				PermanentPlayerData players = new PermanentPlayerData();
+				PermanentPlayerData permanentData = new PermanentPlayerData();
 				bool success = true;
 				
 				try
 				{
 					BinaryFormatter bf = new BinaryFormatter();
 					bf.Binder = new PermanentPlayerDataBinder();
-					players = (PermanentPlayerData)bf.Deserialize(f);
+					permanentData = (PermanentPlayerData)bf.Deserialize(f);
 				}
 				catch (SerializationException e)
 				{
@@ -123,7 +123,7 @@ public class DataManager
 				// leaves the live objects with their current values.
 				if (success)
 				{
-					players.WriteTo(playerData, challengeData, levelData);
+					permanentData.WriteTo(playerData, challengeData, levelData);
 				}
 			}
 		}
