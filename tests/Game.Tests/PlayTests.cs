@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// The jobs of the game, each run through the host's scenes and commands as a player would.
+// What the game does, each run through the host's scenes and commands as a player would.
 public class PlayTests : GameTest
 {
     const string FirstLevel = "click play\nclick continue\nclick continue\n";
